@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+
+namespace Instalador
+{
+    /// <summary>
+    /// Interaction logic for Licenca.xaml
+    /// </summary>
+    public partial class Licenca : System.Windows.Controls.UserControl
+    {
+        public Licenca()
+        {
+            // The licenca and label_versao fields stay null until this call assigns them.
+            InitializeComponent();
+        }
+    }
+}
