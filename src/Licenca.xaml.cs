@@ -1,3 +1,5 @@
+using System.IO;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
@@ -13,6 +15,13 @@ namespace Instalador
         {
             // The licenca and label_versao fields stay null until this call assigns them.
             InitializeComponent();
+
+            Assembly instalador = Assembly.GetExecutingAssembly();
+            using (StreamReader texto = new StreamReader(instalador.GetManifestResourceStream("Instalador.Licenca.txt")))
+            {
+                licenca.Text = texto.ReadToEnd();
+            }
+            label_versao.Content = "Versão " + instalador.GetName().Version.ToString(3);
         }
     }
 }

@@ -381,6 +381,7 @@ namespace Instalador
                 {
                     using (ZipFile zip = new ZipFile(localizacaoArquivoZip))
                     {
+                        zip.ExtractProgress += zip_ExtractProgress;
 
                         if (System.IO.Directory.Exists(destino))
                         {
@@ -2308,7 +2309,7 @@ namespace Instalador
         {
             try
             {
-                stream = new System.IO.FileStream(nomeArquivo, System.IO.FileMode.OpenOrCreate);
+                stream = new System.IO.FileStream(nomeArquivo, System.IO.FileMode.Append);
 
                 using (StreamWriter log = new StreamWriter(stream, System.Text.Encoding.UTF8))
                 {
