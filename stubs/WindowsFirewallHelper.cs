@@ -15,14 +15,12 @@ namespace WindowsFirewallHelper
 
     public enum FirewallAction
     {
-        Block,
         Allow
     }
 
     public enum FirewallProtocol
     {
-        TCP,
-        UDP
+        TCP
     }
 
     public interface IFirewallRule
