@@ -410,6 +410,7 @@ namespace Instalador
             catch (Exception e)
             {
                 Log(e.ToString());
+                throw;
             }
         }
 
@@ -580,7 +581,7 @@ namespace Instalador
             }
             catch (Exception e)
             {
-
+                System.Windows.Forms.MessageBox.Show(e.Message);
             }
 
             label_recursos.Dispatcher.Invoke(() => label_recursos.Content = "Instalado Recursos");
@@ -615,6 +616,12 @@ namespace Instalador
             if (e.Cancelled)
             {
                 System.Windows.Forms.MessageBox.Show("Download has been canceled.");
+            }
+            else if (e.Error != null)
+            {
+                System.Windows.Forms.MessageBox.Show(e.Error.Message);
+                button_Voltar.Dispatcher.Invoke(() => button_Voltar.IsEnabled = true);
+                button_Voltar.Dispatcher.Invoke(() => button_Voltar.Visibility = System.Windows.Visibility.Visible);
             }
             else
             {
@@ -968,6 +975,10 @@ namespace Instalador
                         button_Voltar.Dispatcher.Invoke(() => button_Voltar.Visibility = System.Windows.Visibility.Visible);
                         button_Voltar.Dispatcher.Invoke(() => button_Voltar.HorizontalAlignment = System.Windows.HorizontalAlignment.Right);
                     }
+                    else
+                    {
+                        download_vc_2019_86x(0);
+                    }
                 }
             }
             else
@@ -1003,6 +1014,10 @@ namespace Instalador
                         label_sistema.Dispatcher.Invoke(() => label_sistema.Content = "SvCloud - Falha na conexão com o servidor");
                         button_Voltar.Dispatcher.Invoke(() => button_Voltar.IsEnabled = true);
                         button_Voltar.Dispatcher.Invoke(() => button_Voltar.Visibility = System.Windows.Visibility.Visible);
+                    }
+                    else
+                    {
+                        download_vc_2019_86x(0);
                     }
                 }
             }
@@ -1321,6 +1336,9 @@ namespace Instalador
             catch (Exception e)
             {
                 Log(e.ToString());
+                label_sistema.Dispatcher.Invoke(() => label_sistema.Content = "Erro ao baixar ou instalar o SvCloud");
+                button_Voltar.Dispatcher.Invoke(() => button_Voltar.IsEnabled = true);
+                button_Voltar.Dispatcher.Invoke(() => button_Voltar.Visibility = System.Windows.Visibility.Visible);
             }
 
         }
@@ -2000,7 +2018,7 @@ namespace Instalador
             }
             else if (comando == 2)
             {
-                p.StartInfo.Arguments = string.Format(" /i \"" + this.diretorio_instaladores + this.version_banco + "\" SERVICENAME=MySQL PASSWORD=DB_ROOT_PASSWORD PORT=3307 /qn", link);
+                p.StartInfo.Arguments = string.Format(" /i \"" + this.diretorio_instaladores + this.version_banco + "\" SERVICENAME=MySQL PASSWORD={1} PORT=3307 /qn", link, select.senha_banco);
             }
             else if (comando == 3)
             {
@@ -2028,6 +2046,8 @@ namespace Instalador
             p.StartInfo.RedirectStandardOutput = true;
             p.StartInfo.UseShellExecute = false;
             p.Start();
+            p.WaitForExit();
+            p.Dispose();
         }
 
         // Pega serviço MySQL
@@ -2213,16 +2233,23 @@ namespace Instalador
                 if (comando == 1)
                 {
                     System.Diagnostics.Process[] p1 = System.Diagnostics.Process.GetProcessesByName("ndp48-x86-x64-allos-enu");
-                    p1[0].WaitForInputIdle();
+                    foreach (System.Diagnostics.Process p in p1) p.WaitForExit();
                     Finish_Net();
                     install_Banco();
                 }
                 else if (comando == 2)
                 {
 
-                    while (serviceMySql() != "Running")
+                    while (serviceMySql() == "Starting")
                     {
                         Thread.Sleep(20000);
+                    }
+                    if (serviceMySql() != "Running")
+                    {
+                        label_banco.Dispatcher.Invoke(() => label_banco.Content = "Erro ao baixar ou instalar o Banco de Dados");
+                        button_Voltar.Dispatcher.Invoke(() => button_Voltar.IsEnabled = true);
+                        button_Voltar.Dispatcher.Invoke(() => button_Voltar.Visibility = System.Windows.Visibility.Visible);
+                        return;
                     }
 
                     if (System.IO.File.Exists(@"C:\Users\Public\Desktop\HeidiSQL.lnk"))
@@ -2235,13 +2262,13 @@ namespace Instalador
                 else if (comando == 3)
                 {
                     System.Diagnostics.Process[] p1 = System.Diagnostics.Process.GetProcessesByName("vc_redist.x86");
-                    p1[0].WaitForInputIdle();
+                    foreach (System.Diagnostics.Process p in p1) p.WaitForExit();
                     install_vc_2019_64x();
                 }
                 else if (comando == 4)
                 {
                     System.Diagnostics.Process[] p1 = System.Diagnostics.Process.GetProcessesByName("vc_redist.x64");
-                    p1[0].WaitForInputIdle();
+                    foreach (System.Diagnostics.Process p in p1) p.WaitForExit();
                     install_Anydesk();
                 }
                 else if (comando == 5)
@@ -2337,7 +2364,7 @@ namespace Instalador
                 //nome do banco
                 string banco = "duck";
                 //conexão
-                string strCon = "server=localhost;user=root;pwd=DB_ROOT_PASSWORD;port=3307;database=" + banco + "; ";
+                string strCon = "server=localhost;user=root;pwd=" + select.senha_banco + ";port=3307;database=" + banco + "; ";
                 strCon += "charset=utf8;convertzerodatetime=true;";
                 using (MySqlConnection conn = new MySqlConnection(strCon))
                 {
@@ -2365,7 +2392,7 @@ namespace Instalador
                 //nome do banco
                 string banco = "cep";
                 //conexão
-                string strCon = "server=localhost;user=root;pwd=DB_ROOT_PASSWORD;port=3307;database=" + banco + "; ";
+                string strCon = "server=localhost;user=root;pwd=" + select.senha_banco + ";port=3307;database=" + banco + "; ";
                 strCon += "charset=utf8;convertzerodatetime=true;";
                 using (MySqlConnection conn = new MySqlConnection(strCon))
                 {

@@ -10,9 +10,13 @@ namespace Instalador
         string servidor = Environment.GetEnvironmentVariable("INSTALADOR_SERVIDOR")
             ?? "server=files.example;user=root;pwd=DB_ROOT_PASSWORD;port=3307;database=servidor";
 
+        // Senha de root do MariaDB local: a que o instalador dá ao MariaDB e com que se conecta a ele
+        internal static readonly string senha_banco = Environment.GetEnvironmentVariable("INSTALADOR_SENHA_BANCO")
+            ?? "DB_ROOT_PASSWORD";
+
         // MariaDB local instalado pelo instalador
-        internal const string local = "server=localhost;user=root;pwd=DB_ROOT_PASSWORD;port=3307";
-        internal const string duck = local + ";database=duck";
+        internal static readonly string local = "server=localhost;user=root;pwd=" + senha_banco + ";port=3307";
+        internal static readonly string duck = local + ";database=duck";
 
         DataTable Consulta(string conexao, string sql)
         {
