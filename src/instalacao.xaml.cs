@@ -2364,7 +2364,7 @@ namespace Instalador
                 //nome do banco
                 string banco = "duck";
                 //conexão
-                string strCon = "server=localhost;user=root;pwd=" + select.senha_banco + ";port=3307;database=" + banco + "; ";
+                string strCon = select.local + ";database=" + banco + "; ";
                 strCon += "charset=utf8;convertzerodatetime=true;";
                 using (MySqlConnection conn = new MySqlConnection(strCon))
                 {
@@ -2392,7 +2392,7 @@ namespace Instalador
                 //nome do banco
                 string banco = "cep";
                 //conexão
-                string strCon = "server=localhost;user=root;pwd=" + select.senha_banco + ";port=3307;database=" + banco + "; ";
+                string strCon = select.local + ";database=" + banco + "; ";
                 strCon += "charset=utf8;convertzerodatetime=true;";
                 using (MySqlConnection conn = new MySqlConnection(strCon))
                 {
