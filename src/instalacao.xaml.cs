@@ -277,7 +277,7 @@ namespace Instalador
             }
 
             label_sistema.Dispatcher.Invoke(() => label_sistema.Content = "Em espera SvCloud");
-            download_Net452(0);
+            download_Net48(0);
         }
 
         // Sistema operacional
@@ -634,7 +634,7 @@ namespace Instalador
                 if (whats_down == 0)
                 {
                     label_sistema.Dispatcher.Invoke(() => label_recursos.Content = "Download dos Recursos OK");
-                    install_Net452();
+                    install_Net48();
 
 
                 }
@@ -651,7 +651,7 @@ namespace Instalador
                         DataTable h1 = hasp.CopyToDataTable();
                         if (hash != h1.Rows[0]["hash"].ToString())
                         {
-                            download_Net452(1);
+                            download_Net48(1);
                         }
                         else
                         {
@@ -946,7 +946,7 @@ namespace Instalador
                 else if (whats_down == 12)
                 {
                     label_recursos.Dispatcher.Invoke(() => label_recursos.Content = "Download do Remote OK");
-                    install_Net452();
+                    install_Net48();
                 }
             }
 
@@ -1677,7 +1677,7 @@ namespace Instalador
                  }
                  else
                  {
-                     install_Net452();
+                     install_Net48();
                  }
 
             }
@@ -1703,7 +1703,7 @@ namespace Instalador
                 }
                 else
                 {
-                    install_Net452();
+                    install_Net48();
                 }
 
             }
@@ -1775,7 +1775,7 @@ namespace Instalador
 
         }
 
-        void download_Net452(int retry)
+        void download_Net48(int retry)
         {
             if (install_net == 0)
             {
@@ -1816,7 +1816,7 @@ namespace Instalador
                         DataTable h1 = hasp.CopyToDataTable();
                         if (hash != h1.Rows[0]["hash"].ToString())
                         {
-                            download_Net452(1);
+                            download_Net48(1);
                         }
                         else
                         {
@@ -1850,7 +1850,7 @@ namespace Instalador
             }
         }
 
-        void install_Net452()
+        void install_Net48()
         {
             if (install_net == 0)
             {
