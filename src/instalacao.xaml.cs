@@ -2007,35 +2007,33 @@ namespace Instalador
 
         private void _bw_DoWork(object sender, DoWorkEventArgs e)
         {
-            string link = aplicativo;
-           
             System.Diagnostics.Process p = new System.Diagnostics.Process();
-            p.StartInfo.FileName = link;
+            p.StartInfo.FileName = aplicativo;
             if (comando == 1)
             {
-                p.StartInfo.Arguments = string.Format(" /q /norestart /i \"{0}\" ALLUSERS=1", link);
+                p.StartInfo.Arguments = string.Format(" /q /norestart /i \"{0}\" ALLUSERS=1", aplicativo);
                 
             }
             else if (comando == 2)
             {
-                p.StartInfo.Arguments = string.Format(" /i \"" + this.diretorio_instaladores + this.version_banco + "\" SERVICENAME=MySQL PASSWORD={1} PORT=3307 /qn", link, select.senha_banco);
+                p.StartInfo.Arguments = string.Format(" /i \"{0}\" SERVICENAME=MySQL PASSWORD={1} PORT=3307 /qn", this.diretorio_instaladores + this.version_banco, select.senha_banco);
             }
             else if (comando == 3)
             {
-                p.StartInfo.Arguments = string.Format(" /install /quiet /norestart ", link);
+                p.StartInfo.Arguments = " /install /quiet /norestart ";
             }
             else if (comando == 4)
             {
-                p.StartInfo.Arguments = string.Format(" /install /quiet /norestart ", link);
+                p.StartInfo.Arguments = " /install /quiet /norestart ";
             }
             else if (comando == 5)
             {
-                p.StartInfo.Arguments = string.Format(" " +
+                p.StartInfo.Arguments = " " +
                     "--install \"" + @"C:\Program Files (x86)\AnyDesk" + "\"" +
                     " --start-with-win " +
                     "--create-shortcuts " +
                     "--create-desktop-icon " +
-                    "--silent ", link);
+                    "--silent ";
             }
 
 
