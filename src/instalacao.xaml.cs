@@ -386,25 +386,18 @@ namespace Instalador
                         if (System.IO.Directory.Exists(destino))
                         {
 
-                            try
-                            {
-                                zip.ExtractAll(destino, ExtractExistingFileAction.OverwriteSilently);
-                            }
-                            catch
-                            {
-                                throw;
-                            }
+                            zip.ExtractAll(destino, ExtractExistingFileAction.OverwriteSilently);
 
                         }
                         else
                         {
-                            throw (new System.IO.DirectoryNotFoundException("O arquivo destino não foi localizado"));
+                            throw new System.IO.DirectoryNotFoundException("O arquivo destino não foi localizado");
                         }
                     }
                 }
                 else
                 {
-                    throw (new System.IO.FileNotFoundException("O Arquivo Zip não foi localizado"));
+                    throw new System.IO.FileNotFoundException("O Arquivo Zip não foi localizado");
                 }
             }
             catch (Exception e)
@@ -421,7 +414,7 @@ namespace Instalador
             int Perc = 0;
             try
             {
-                Perc = Convert.ToInt32((100 * e.EntriesExtracted) / e.EntriesTotal);
+                Perc = (100 * e.EntriesExtracted) / e.EntriesTotal;
             }
             catch (Exception)
             {
@@ -434,7 +427,7 @@ namespace Instalador
             {
                 try
                 {
-                    progressBar.Dispatcher.Invoke(() => progressBar.Value = Convert.ToInt32((100 * e.EntriesExtracted) / e.EntriesTotal));
+                    progressBar.Dispatcher.Invoke(() => progressBar.Value = (100 * e.EntriesExtracted) / e.EntriesTotal);
                 }
                 catch (Exception)
                 {
@@ -643,7 +636,7 @@ namespace Instalador
                     // Download Net Framework
                     label_net.Dispatcher.Invoke(() => label_net.Content = "Validando .Net...");
                     
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "ndp48-x86-x64-allos-enu.exe"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "ndp48-x86-x64-allos-enu.exe"));
                     var hasp = hashs.Select("arquivo = 'ndp48-x86-x64-allos-enu.exe'");
 
                     if (hasp.Count() != 0)
@@ -672,7 +665,7 @@ namespace Instalador
                 else if (whats_down == 2)
                 {
                     // Download Banco de dados
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + version_banco));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + version_banco));
                     string banco_hash = string.Empty;
                     var hasp = hashs.Select("arquivo = '" + version_banco + "'");
 
@@ -705,7 +698,7 @@ namespace Instalador
                 {
                     // Download Duck Server
                     
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "Duck_Server.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "Duck_Server.zip"));
                     var hasp = hashs.Select("arquivo = 'Duck_Server.zip'");
 
                     if (hasp.Count() != 0)
@@ -733,7 +726,7 @@ namespace Instalador
                 else if (whats_down == 4)
                 {
                     // Download DLLS
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "dlls.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "dlls.zip"));
                     var hasp = hashs.Select("arquivo = 'dlls.zip'");
                     
                     if (hasp.Count() != 0)
@@ -760,7 +753,7 @@ namespace Instalador
                 else if (whats_down == 5)
                 {
                     // Download Schemas
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "Schemas.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "Schemas.zip"));
                     var hasp = hashs.Select("arquivo = 'Schemas.zip'");
                     
                     if (hasp.Count() != 0)
@@ -787,7 +780,7 @@ namespace Instalador
                 else if (whats_down == 6)
                 {
                     // Download DanfePrinter
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "DanfePrinter.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "DanfePrinter.zip"));
                     var hasp = hashs.Select("arquivo = 'DanfePrinter.zip'");
 
                     if (hasp.Count() != 0)
@@ -814,7 +807,7 @@ namespace Instalador
                 else if (whats_down == 7)
                 {
                     // Download SvCloud
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "SvCloud.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "SvCloud.zip"));
                     var hasp = hashs.Select("arquivo = 'SvCloud.zip'");
 
                     if (hasp.Count() != 0)
@@ -842,7 +835,7 @@ namespace Instalador
                 else if (whats_down == 8)
                 {
                     // Download VC_2019_86x
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "vc_redist.x86.exe"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "vc_redist.x86.exe"));
                     var hasp = hashs.Select("arquivo = 'vc_redist.x86.exe'");
 
                     if (hasp.Count() != 0)
@@ -868,7 +861,7 @@ namespace Instalador
                 else if (whats_down == 9)
                 {
                     //VC_2019_64x
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "vc_redist.x64.exe"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "vc_redist.x64.exe"));
                     var hasp = hashs.Select("arquivo = 'vc_redist.x64.exe'");
 
                     if (hasp.Count() != 0)
@@ -894,7 +887,7 @@ namespace Instalador
                 else if (whats_down == 10)
                 {
                     // Download Base Padrão
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "duck.sql"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "duck.sql"));
                     var hasp = hashs.Select("arquivo = 'duck.sql'");
 
                     if (hasp.Count() != 0)
@@ -920,7 +913,7 @@ namespace Instalador
                 else if (whats_down == 11)
                 {
                     // Download Base de Ceps
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "cep_new.zip"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "cep_new.zip"));
                     var hasp = hashs.Select("arquivo = 'cep_new.zip'");
 
                     if (hasp.Count() != 0)
@@ -1316,7 +1309,7 @@ namespace Instalador
                     CreateShortcut();
 
                
-                    bool registro = CreateRegistry();
+                    CreateRegistry();
 
                     SetStartup();
 
@@ -1808,7 +1801,7 @@ namespace Instalador
 
                     label_net.Dispatcher.Invoke(() => label_net.Content = "Validando .Net...");
 
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + "ndp48-x86-x64-allos-enu.exe"));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + "ndp48-x86-x64-allos-enu.exe"));
                     var hasp = hashs.Select("arquivo = 'ndp48-x86-x64-allos-enu.exe'");
 
                     if (hasp.Count() != 0)
@@ -1901,7 +1894,7 @@ namespace Instalador
                 else
                 {
                     // Download Banco de dados
-                    string hash = BytesToString(GetHashSha256(@diretorio_instaladores + version_banco));
+                    string hash = BytesToString(GetHashSha256(diretorio_instaladores + version_banco));
                     string banco_hash = string.Empty;
                     var hasp = hashs.Select("arquivo = '" + version_banco + "'");
 
@@ -2353,7 +2346,7 @@ namespace Instalador
 
         void Execute_SQL_Duck_CEP()
         {
-            Instalador.MainWindow.thread_cep = 1;
+            MainWindow.thread_cep = 1;
             try
             {
 
@@ -2412,7 +2405,7 @@ namespace Instalador
             }
             
 
-                Instalador.MainWindow.thread_cep = 0;
+                MainWindow.thread_cep = 0;
             
 
         }
@@ -2425,7 +2418,7 @@ namespace Instalador
             {
                     string sKeyName = "DuckServer";
                     string sRunLocation = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Run";
-                    RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                    RegistryKey regKey = Registry.LocalMachine.OpenSubKey(sRunLocation, true);
 
                     if (regKey.GetValue(sKeyName) == null)
                     {
